@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Globalization;
 using System.Linq;
 
 namespace SlowLooters;
@@ -35,8 +36,9 @@ public class ModuleConfig
         }
 
         // A modifier falls back to its default when the key is absent or the text does not parse
-        // as a float, so a typo silently means the default rather than an error.
-        if (config.AppSettings.Settings.AllKeys.Contains("LooterSpeedMod") && float.TryParse(config.AppSettings.Settings["LooterSpeedMod"].Value, out var looterSpeedMod))
+        // as a float with a dot for its decimal mark, whatever the game's locale, so a typo silently
+        // means the default rather than an error.
+        if (config.AppSettings.Settings.AllKeys.Contains("LooterSpeedMod") && float.TryParse(config.AppSettings.Settings["LooterSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var looterSpeedMod))
         {
             LooterSpeedMod = looterSpeedMod;
         }
@@ -56,7 +58,7 @@ public class ModuleConfig
             SteppeBanditName = "Steppe Bandits";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("SteppeBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["SteppeBanditSpeedMod"].Value, out var steppeBanditSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("SteppeBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["SteppeBanditSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var steppeBanditSpeedMod))
         {
             SteppeBanditSpeedMod = steppeBanditSpeedMod;
         }
@@ -76,7 +78,7 @@ public class ModuleConfig
             DesertBanditName = "Desert Bandits";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("DesertBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["DesertBanditSpeedMod"].Value, out var desertBanditSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("DesertBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["DesertBanditSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var desertBanditSpeedMod))
         {
             DesertBanditSpeedMod = desertBanditSpeedMod;
         }
@@ -94,7 +96,7 @@ public class ModuleConfig
             MountainBanditName = "Mountain Bandits";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("MountainBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["MountainBanditSpeedMod"].Value, out var mountainBanditSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("MountainBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["MountainBanditSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var mountainBanditSpeedMod))
         {
             MountainBanditSpeedMod = mountainBanditSpeedMod;
         }
@@ -112,7 +114,7 @@ public class ModuleConfig
             ForestBanditName = "Forest Bandits";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("ForestBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["ForestBanditSpeedMod"].Value, out var forestBanditSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("ForestBanditSpeedMod") && float.TryParse(config.AppSettings.Settings["ForestBanditSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var forestBanditSpeedMod))
         {
             ForestBanditSpeedMod = forestBanditSpeedMod;
         }
@@ -132,7 +134,7 @@ public class ModuleConfig
             SeaRaiderName = "Sea Raider";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("SeaRaiderSpeedMod") && float.TryParse(config.AppSettings.Settings["SeaRaiderSpeedMod"].Value, out var seaRaiderSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("SeaRaiderSpeedMod") && float.TryParse(config.AppSettings.Settings["SeaRaiderSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var seaRaiderSpeedMod))
         {
             SeaRaiderSpeedMod = seaRaiderSpeedMod;
         }
@@ -150,7 +152,7 @@ public class ModuleConfig
             CaravanName = "Caravan";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("CaravanSpeedMod") && float.TryParse(config.AppSettings.Settings["CaravanSpeedMod"].Value, out var caravanSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("CaravanSpeedMod") && float.TryParse(config.AppSettings.Settings["CaravanSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var caravanSpeedMod))
         {
             CaravanSpeedMod = caravanSpeedMod;
         }
@@ -168,7 +170,7 @@ public class ModuleConfig
             VillagerName = "Villagers";
         }
 
-        if (config.AppSettings.Settings.AllKeys.Contains("VillagerSpeedMod") && float.TryParse(config.AppSettings.Settings["VillagerSpeedMod"].Value, out var villagerSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("VillagerSpeedMod") && float.TryParse(config.AppSettings.Settings["VillagerSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var villagerSpeedMod))
         {
             VillagerSpeedMod = villagerSpeedMod;
         }
@@ -179,7 +181,7 @@ public class ModuleConfig
 
         // The player group has no name setting; it is matched by identity in the speed model, not
         // by label.
-        if (config.AppSettings.Settings.AllKeys.Contains("PlayerSpeedMod") && float.TryParse(config.AppSettings.Settings["PlayerSpeedMod"].Value, out var playerSpeedMod))
+        if (config.AppSettings.Settings.AllKeys.Contains("PlayerSpeedMod") && float.TryParse(config.AppSettings.Settings["PlayerSpeedMod"].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var playerSpeedMod))
         {
             PlayerSpeedMod = playerSpeedMod;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using SlowLooters;
 using TaleWorlds.CampaignSystem;
@@ -44,6 +45,21 @@ public class ModuleConfigTests
         Assert.Equal("Sea Raider", config.SeaRaiderName);
         Assert.Equal(0f, config.SeaRaiderSpeedMod);
         Assert.Equal(0f, config.PlayerSpeedMod);
+    }
+
+    [Fact]
+    public void ModifiersReadAlikeUnderACommaDecimalCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(-0.2f, Config(TempFile(), "LooterSpeedMod", "-0.2").LooterSpeedMod);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
